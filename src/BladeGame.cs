@@ -187,6 +187,7 @@ public class BladeGame
 		{
 			if( Input.GetKeyUp( KeyCode.Escape ) && !mGameOver )
 			{
+				mPrev_Stage = mAct_Stage;
 				startMenu();
 				doSlideSFX();
 				return;
@@ -782,9 +783,8 @@ public class BladeGame
 				{
 					Game.mGame.FlurryLog( "Replay" );
 					// Replay after a win goes back to the stage that was won, because mAct_Stage
-					// was already moved forward in gameOver. The `> 0` test means a win on stage 0
-					// replays whatever mAct_Stage now holds. After a loss mAct_Stage never moved.
-					if( !mRenderBlood && mPrev_Stage > 0 ) mAct_Stage = mPrev_Stage;
+					// was already moved forward in gameOver. After a loss mAct_Stage never moved.
+					if( !mRenderBlood ) mAct_Stage = mPrev_Stage;
 					stopMenu( true );
 				}
 				else
@@ -1013,6 +1013,13 @@ public class BladeGame
 				{
 					Game.mGame.FlurryLog( "Level Select");
 					startLevelselect();
+				}
+				else
+				if( mMenuAction == 4 )
+				{
+					Game.mGame.FlurryLog( "Score");
+					Game.mGame.startScore();
+					mMainMenuCnt = 0;
 				}
 				else
 				if( mMenuAction == 5)					
