@@ -28,7 +28,7 @@ public static class Host
 			string[] a = line.Split( ' ', System.StringSplitOptions.RemoveEmptyEntries );
 			if( a.Length == 0 ) continue;
 			float[] v = new float[ a.Length ];
-			for( int i = 1; i < a.Length; i++ ) v[ i ] = float.Parse( a[ i ] );
+			for( int i = 1; i < a.Length; i++ ) v[ i ] = float.Parse( a[ i ], System.Globalization.CultureInfo.InvariantCulture );
 
 			switch( a[ 0 ] )
 			{
