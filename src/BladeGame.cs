@@ -1319,9 +1319,8 @@ public class BladeGame
 		if( mRequestedStage >= 0 )
 		{
 			stopLevelselect();
-			// A requested value of 1000 or more leaves the level select without loading a stage
-			// and leaves the main menu without buttons. Values below 1000 are clamped into the
-			// range of mStages before loading.
+			// A requested value of 1000 or more leaves the level select for the main menu without
+			// loading a stage. Values below 1000 are clamped into the range of mStages before loading.
 			if( mRequestedStage < 1000 )
 			{
 				mAct_Stage = mRequestedStage;
@@ -1335,6 +1334,10 @@ public class BladeGame
 					mAct_Stage = mStages.Length - 1;
 				}
 				stopMainMenu();
+			}
+			else
+			{
+				startMainMenu();
 			}
 			
 			return;

@@ -268,5 +268,12 @@ public class GameTests
 		string o = Play( "tap 960 323\nwait 0.3\ntap 1888 32\nwait 0.3\ndraw\ntap 960 323\nwait 0.3\nback\nwait 0.3\ndraw" );
 		Assert.Equal( 3, Lines( o, "Main Menu" ).Length );
 		Assert.Equal( 2, Lines( o, "draw newgame-up" ).Length );
+
+		// a request of 1000 or more loads no stage and goes back to the main menu too
+		Play( "tap 960 323\nwait 0.3" );
+		BladeGame.mRequestedStage = 1000;
+		Game.mGame.Update();
+		Game.mGame.OnGUI();
+		Assert.Contains( GUI.drawn, d => d.StartsWith( "newgame-up " ) );
 	}
 }
