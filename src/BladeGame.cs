@@ -826,12 +826,7 @@ public class BladeGame
 		if( mAct_Stage < 0 ) pos.mY += 17;
 
 		pos.set( Game.mScreenX / 2 , Game.mScreenY * 0.14f );
-		int actual_stage = mPrev_Stage;
-		if( !mRenderBlood && actual_stage > 0 )
-		{
-			actual_stage = mPrev_Stage;
-		}
-		writeNumber( pos, ( int ) actual_stage + 1, false );
+		writeNumber( pos, mPrev_Stage + 1, false );
 		
 		pos.mX = Game.mScreenX * 0.54f;
 		pos.mY += Game.mScreenY * 0.246f;
