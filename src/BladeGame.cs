@@ -263,7 +263,7 @@ public class BladeGame
 					{
 						if( b.getLayer() == layer )
 						{
-							for( int j = 0; j < 10; j++ )
+							for( int j = 0; j < Game.mGame.mInput.Length; j++ )
 							{
 								if( Game.mGame.mInput[ j ].mState != TouchEvent.Cancel )
 								{

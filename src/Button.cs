@@ -67,7 +67,7 @@ public class Button
 	// a finger that lands on the button and lifts on it presses it
 	void execute()
 	{
-		for( int i = 0; i < 10; i++ )
+		for( int i = 0; i < Game.mGame.mInput.Length; i++ )
 		{
 			TouchInput t = Game.mGame.mInput[ i ];
 			if( t.mState == TouchEvent.Down && isIn( t.mPos ) ) mFinger = i;

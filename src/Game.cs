@@ -37,14 +37,14 @@ public class Game : MonoBehaviour
 		mSavedData = new SavedData();
 
 		mInput = new TouchInput[ 10 ];
-		for( int i = 0; i < 10; i++ )
+		for( int i = 0; i < mInput.Length; i++ )
 		{
 			mInput[ i ] = new TouchInput();
 		}
 
 		// one source a sound; the clip has the sound's name in lower case
 		mSFX = new AudioSource[ 9 ];
-		for( int i = 0; i < 9; i++ )
+		for( int i = 0; i < mSFX.Length; i++ )
 		{
 			SFX sfx = (SFX)i;
 			mSFX[ i ] = gameObject.AddComponent<AudioSource>();

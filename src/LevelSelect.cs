@@ -31,7 +31,7 @@ public class LevelSelect : ScrollElement
 	// a finger that lands on a tile and lifts on it asks for that stage
 	public override void execute( VectF aPos )
 	{
-		for( int i = 0; i < 10; i++ )
+		for( int i = 0; i < Game.mGame.mInput.Length; i++ )
 		{
 			TouchInput t = Game.mGame.mInput[ i ];
 			int tile = getTile( aPos, t.mPos );

@@ -24,7 +24,7 @@ public class Scroller
 
 	public void execute()
 	{
-		for( int i = 0; i < 10; i++ )
+		for( int i = 0; i < Game.mGame.mInput.Length; i++ )
 		{
 			TouchInput t = Game.mGame.mInput[ i ];
 			if( t.mState == TouchEvent.Down ) mDownX[ i ] = t.mPos.mX;
